@@ -61,7 +61,7 @@ public class GameManager : MonoBehaviourPunCallbacks
 
     public static float CalculateScaledLineWidth()
     {
-        return StandardLineWidth * (Screen.height / (float)Screen.height) * StandardAspectRatioInv;
+        return StandardLineWidth * (Screen.width / (float)Screen.height) * StandardAspectRatioInv;
     }
 
     #region RPCs

@@ -1,5 +1,5 @@
 // Stand-in for the engine's PositionConstraint (UnityEngine.Animations): while active, its object
-// sits at the weighted mean of its sources plus the translation offset, after each LateUpdate.
+// sits at the weighted mean of its sources plus the translation offset, after the LateUpdates.
 using System.Linq;
 
 namespace UnityEngine.Animations
@@ -25,7 +25,7 @@ namespace UnityEngine.Animations
 
         public void RemoveSource(int index) => sources = sources.Where((_, i) => i != index).ToArray();
 
-        void LateUpdate()
+        internal void Apply()
         {
             float total = sources.Sum(s => s.weight);
             if (!constraintActive || total <= 0) return;

@@ -364,6 +364,7 @@ namespace UnityEngine
             RunCoroutines(false);
             foreach (var b in Running().Where(b => b.started)) Call(b, "Update");
             foreach (var b in Running().Where(b => b.started)) Call(b, "LateUpdate");
+            foreach (var c in Running().OfType<Animations.PositionConstraint>()) c.Apply();
             RunCoroutines(true);
             foreach (var o in doomed.ToList())
                 if (o is GameObject g) Kill(g); else KillOne((Component)o, true);

@@ -160,8 +160,10 @@ public static class Host
         var words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
         string argument = words.Length > 1 ? line.Trim().Substring(words[0].Length + 1) : null;
         int frames = 1;
+        Vector2? point = null;
         try
         {
+            if (words.Length > 3) point = new Vector2(float.Parse(words[2]), float.Parse(words[3]));
             switch (words.FirstOrDefault())
             {
                 case "select":
@@ -171,11 +173,10 @@ public static class Host
                     foreach (var field in Object.FindObjectsOfType<TMP_InputField>()) field.Type(argument);
                     break;
                 case "press":
-                    object value = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : null;
-                    foreach (var action in new InputActionMap[] { InputManager.inputActions.UI, InputManager.inputActions.Player }.SelectMany(m => m.actions).Where(a => a.name == words[1] && a.enabled).ToList()) action.Press(value);
+                    foreach (var action in new InputActionMap[] { InputManager.inputActions.UI, InputManager.inputActions.Player }.SelectMany(m => m.actions).Where(a => a.name == words[1] && a.enabled).ToList()) action.Press(point);
                     break;
                 case "click":
-                    var data = new PointerEventData { position = words.Length > 3 ? new Vector2(float.Parse(words[2]), float.Parse(words[3])) : default };
+                    var data = new PointerEventData { position = point ?? default };
                     foreach (var handler in Visible(words[1]).GetComponents<IPointerClickHandler>()) handler.OnPointerClick(data);
                     break;
                 case "wait":

@@ -240,7 +240,7 @@ namespace UnityEngine
             go.transform.children.ToList().SelectMany(t => Tree(t.gameObject)).Prepend(go);
 
         internal static IEnumerable<Component> Live() =>
-            objects.ToList().Where(g => !g.destroyed && g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>());
+            objects.ToList().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Component>());
 
         static IEnumerable<Behaviour> Running() => Live().OfType<Behaviour>().Where(b => b.enabled && b.awake);
 
@@ -384,7 +384,7 @@ namespace UnityEngine
             building = false;
             foreach (var g in objects.ToList())
                 foreach (var c in g.components.ToList())
-                    if (!c.awake && g.activeInHierarchy && !g.destroyed) WakeOne(c);
+                    if (!c.awake && g.activeInHierarchy) WakeOne(c);
         }
 
         /// <summary>Destroys every object, kept ones too, and resets time, for a fresh start.</summary>

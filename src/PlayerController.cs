@@ -23,6 +23,7 @@ public class PlayerController : MonoBehaviourPun
     {
         nametag.SetPlayerNametag(nickName, transform, new Vector3(0, 1, 0));
         state = PlayerState.InProgress;
+        Debug.Log(nickName + " has spawned in!");
     }
 
     /// <summary>

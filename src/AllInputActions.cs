@@ -12,7 +12,7 @@ public class AllInputActions
     {
         public readonly InputAction Navigate, Submit, Cancel, Point, Click, ScrollWheel, MiddleClick, RightClick, MenuToggle;
 
-        public UIActions() : base("UI")
+        public UIActions()
         {
             Navigate = AddAction("Navigate");
             Submit = AddAction("Submit");
@@ -30,7 +30,7 @@ public class AllInputActions
     {
         public readonly InputAction Aim, Fire, CursorPosition, Held, Zoom, MenuToggle;
 
-        public PlayerActions() : base("Player")
+        public PlayerActions()
         {
             Aim = AddAction("Aim");
             Fire = AddAction("Fire");

@@ -8,9 +8,7 @@ namespace UnityEngine.InputSystem
 {
     public class InputActionMap
     {
-        public string name { get; }
         public readonly List<InputAction> actions = new();
-        public InputActionMap(string name) => this.name = name;
 
         public InputAction AddAction(string actionName)
         {

@@ -331,7 +331,7 @@ public class MenuUI : MonoBehaviourPunCallbacks
         Debug.Log("OnJoinedRoom() has been called, moving to the Lobby UI!");
         SwitchToScreen(ScreenType.Lobby);
         // Every client in the room refreshes its list, including the client that just joined.
-        photonView.RPC("UpdateLobbyUI", RpcTarget.All, Array.Empty<object>());
+        photonView.RPC("UpdateLobbyUI", RpcTarget.All);
     }
 
     /// <summary>

@@ -87,12 +87,12 @@ public class NetworkManager : MonoBehaviourPunCallbacks
     }
 
     /// <summary>
-    /// An RPC so the master client can move everyone; the parameter is a scene name.
+    /// An RPC so the master client can move everyone.
     /// </summary>
     [PunRPC]
-    public void ChangeScene(string roomName)
+    public void ChangeScene(string sceneName)
     {
-        PhotonNetwork.LoadLevel(roomName);
+        PhotonNetwork.LoadLevel(sceneName);
     }
 
     public int CountOfPlayers()

@@ -298,10 +298,9 @@ public class MenuUI : MonoBehaviourPunCallbacks
     public void UpdateLobbyUI()
     {
         //Loop through players. Update player list display
-        string str = "Players:\n";
         // The list is rebuilt from scratch each call, so repeated RPCs never duplicate names.
         playerListText.text = string.Empty;
-        playerListText.text += str;
+        playerListText.text += "Players:\n";
         foreach (Player p in PhotonNetwork.PlayerList)
         {
             playerListText.text += p.NickName + "\n";
@@ -534,10 +533,9 @@ public class MenuUI : MonoBehaviourPunCallbacks
         finalScores.Sort(PlayerFinalScore.CompareScoresByScoringStandard);
 
         //Use the sorted list to create a specific order of reporting (first -> last).
-        string str = "<smallcaps><b>Final Scores:</b></smallcaps>\n";
         // The whole table is rewritten from the sorted list on every call.
         playerFinalSubmissionsText.text = string.Empty;
-        playerFinalSubmissionsText.text += str;
+        playerFinalSubmissionsText.text += "<smallcaps><b>Final Scores:</b></smallcaps>\n";
         for (int i = 0; i < finalScores.Count; i++)
         {
             //Write the first standing for the victory screen slightly differently.
